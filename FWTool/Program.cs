@@ -40,13 +40,17 @@ namespace FWUpdater
             cFlag = false;
             uFlag = false;
             u_result = -1;
-            // The window is shown only when the check run produced a parsable Status; otherwise
-            // the program exits without any UI.
+            // The window is shown only when the check run produced a parsable Status other than 1;
+            // for Status 1 the constructor closes the window before it is shown, and otherwise the
+            // program exits without any UI.
             check();
             if (cFlag)
             {
                 pWindow = new ProgramWindow();
-                pWindow.ShowDialog();
+                if (c_result != 1)
+                {
+                    pWindow.ShowDialog();
+                }
             }
             
         }
