@@ -81,10 +81,10 @@ namespace FWUpdater
                      
             for (i = 0; i <= 100; i++)
             {
-                // The bar is held at 99 until the update thread sets uFlag, so 100 is reported
-                // only after a result exists. With 800 ms per step the bar reaches 99 after about
-                // 80 seconds and then waits there.
-                if (100 <= i && !Program.uFlag)
+                // The bar is held at 99 while the update thread runs without a result. With 800 ms
+                // per step the bar reaches 99 after about 80 seconds and then waits there; if the
+                // thread ends without setting uFlag, 100 is reported and the update shows failed.
+                if (100 <= i && !Program.uFlag && updateThread.IsAlive)
                 {
                     i = 99;
                 }
@@ -110,8 +110,9 @@ namespace FWUpdater
             BtnStart.Visibility = Visibility.Hidden;
             TextDescription.Text = Multi_Language.Translate("Please wait while the firmware updates.");
             UpdateProgress.Value = e.ProgressPercentage;
-            // The result text is chosen only when the bar reaches Maximum, and by then uFlag is
-            // already true. The checks run in order, so a result of 2 overrides "Update Fail."
+            // The result text is chosen only when the bar reaches Maximum; without a result
+            // u_result is still -1. The checks run in order, so a result of 2 overrides
+            // "Update Fail."
             if (UpdateProgress.Value == UpdateProgress.Maximum)
             {
                 BtnClose.Visibility = Visibility.Visible;
@@ -161,7 +162,8 @@ namespace FWUpdater
         private void BtnStart_Click(object sender, RoutedEventArgs e)
         {
             // The worker and updateThread each start only once. A second Start on the same Thread
-            // object throws.
+            // object throws, so the button hides at the first click.
+            BtnStart.Visibility = Visibility.Hidden;
             UpdateProgress.Value = 0;
             worker.RunWorkerAsync();
             updateThread.IsBackground = true;
@@ -198,11 +200,11 @@ namespace FWUpdater
         {
             try
             {
-                ProcessStartInfo psi = new ProcessStartInfo();
+                ProcessStartInfo psi = new ProcessStartInfo("shutdown", "/r /t 0");
                 psi.WindowStyle = ProcessWindowStyle.Hidden;
                 // The shutdown command is given a zero-second delay, so the restart begins at
                 // once; the window close after two seconds may not get to run.
-                Process.Start("shutdown", "/r /t 0");
+                Process.Start(psi);
             }
             catch (Exception e)
             {

@@ -93,6 +93,14 @@ namespace FWUpdater
         /// </summary>
         public void Connect()
         {
+            // After a Disconnect the handles opened here must again be closed by Dispose and the
+            // finalizer.
+            if (_disposedValue)
+            {
+                _disposedValue = false;
+                GC.ReRegisterForFinalize(this);
+            }
+
             // A spooler open failure does not stop the vendor port from being opened.
             if (BoardPrnOpen(printerName) != Rcode.Success)
             {
@@ -121,8 +129,8 @@ namespace FWUpdater
         /// </summary>
         public void Disconnect()
         {
-            // Both handles are closed and zeroed here. Later Dispose calls do nothing because the
-            // disposed flag stays set.
+            // Both handles are closed and zeroed here. Later Dispose calls do nothing until Connect
+            // opens them again.
             Dispose();
             _connectStatus = Interface.ConnectState.Disconnect;
         }
@@ -163,8 +171,7 @@ namespace FWUpdater
                 return Rcode.OfflineErr;
             }
 
-            Send(data);
-            return Rcode.Success;
+            return PJLSender(data);
         }
 
         /// <summary>
@@ -269,10 +276,13 @@ namespace FWUpdater
                     functionResult = BoardPrnStartDoc();
                     if (Rcode.Success == functionResult)
                     {
+                        // EndDoc also follows a failed write, so the document is not left open; the
+                        // write failure is what gets returned.
                         functionResult = BoardPrnSend(cmd);
+                        Rcode endResult = BoardPrnEndDoc();
                         if (Rcode.Success == functionResult)
                         {
-                            functionResult = BoardPrnEndDoc();
+                            functionResult = endResult;
                         }
                     }
                     else
@@ -320,9 +330,10 @@ namespace FWUpdater
                     if (Rcode.Success == functionResult)
                     {
                         functionResult = BoardPrnSend(cmdByte);
+                        Rcode endResult = BoardPrnEndDoc();
                         if (Rcode.Success == functionResult)
                         {
-                            functionResult = BoardPrnEndDoc();
+                            functionResult = endResult;
                         }
                     }
                     else

@@ -147,6 +147,12 @@ namespace FWUpdater
                 (Action)(() => { isProcessing = false; }),
                 System.Windows.Threading.DispatcherPriority.ApplicationIdle);
 
+            // 更新対象が選択されていなければ進まない
+            if (this.UpdateTarget.SelectedItem == null)
+            {
+                return;
+            }
+
             // Retryボタンが押下されたときにリセットをかけるため更新
             this.printerName = ((PrinterInfo) this.UpdateTarget.SelectedItem).DeviceName;
 
@@ -202,6 +208,14 @@ namespace FWUpdater
         private bool IsSimulatorRunning()
         {
             const int WaitMillSec = 300;
+            // Retry comes back here while this process still owns both mutexes, so the simulator
+            // cannot be running; new Mutex objects would leave the owned ones unreleased.
+            if (null != App.SimulatorMutex)
+            {
+                App.ShowCloseMessage = true;
+                return false;
+            }
+
             MutexSecurity mutexSecurity = new MutexSecurity();
             // Everyone gets Modify and Synchronize so that processes in other sessions or under
             // other accounts can open and wait on the same Global mutex.
@@ -305,8 +319,7 @@ namespace FWUpdater
                                     // printer name.
                                     foreach (ManagementObject obj in collection)
                                     {
-                                        device.DeviceName = obj["Name"]?.ToString() ?? "---";
-                                        this.UpdateTarget.Items.Add(device);
+                                        this.UpdateTarget.Items.Add(new PrinterInfo(device.Port, device.DeviceID, obj["Name"]?.ToString() ?? "---"));
                                         obj.Dispose();
                                     }
                                     collection.Dispose();
@@ -333,7 +346,8 @@ namespace FWUpdater
             this.ProcessName1.Text = Properties.Resources.SID_UP_CHECKING_MESSAGE;
             this.ProcessExplanation.Text = Properties.Resources.SID_UP_VERSION_CHECKING;
 
-            // Connect
+            // Connect (a retry closes the previous connection first)
+            this.Board?.Disconnect();
             this.Board = new BoardControl(this.printerName);
 
             // データ受信
@@ -446,12 +460,13 @@ namespace FWUpdater
             string response = "";
             bool isVar = false;
             // A reply is accepted only when it has at least three comma-separated fields and the
-            // third, with its leading zeros stripped, parses to 39. The retry count rises only on
-            // an empty reply.
+            // third, with its leading zeros stripped, parses to 39. Every attempt counts toward the
+            // retry limit, and only an accepted reply gives a version.
             while((response == "" || !isVar) && count < retryLimit)
             {
                 Board.Send("@PJL EXECUTE GETCANBGVER");
                 response = await GetResponce(Board);
+                count++;
                 if(response != "") {
                     try {
                         string val = response.Split(',').ToList()[2];
@@ -463,12 +478,10 @@ namespace FWUpdater
                     catch {
                         response = "";
                     }
-                }else {
-                    count++;
                 }
             }
 
-            if (response != "")
+            if (isVar)
             {
                 ResponseData data = new ResponseData(response);
                 return data.Data;
@@ -598,7 +611,7 @@ namespace FWUpdater
             string ret = PowerShellUtil.ExecPowerShell(PROC_ARG_GET_WMI_OBJ);
             if (ret == null)
             {
-                return null;
+                return new List<PrinterInfo>();
             }
             string[] info = ret.Split(PowerShellUtil.POWER_SHELL_LINE_BREAK, StringSplitOptions.RemoveEmptyEntries);
             List<PrinterInfo> printersInfo = new List<PrinterInfo>();

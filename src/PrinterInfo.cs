@@ -25,6 +25,6 @@ namespace FWUpdater
         /// <summary>
         /// デバイス名 (プリンタ名)
         /// </summary>
-        public string DeviceName { get; set; }
+        public string DeviceName { get; }
     }
 }

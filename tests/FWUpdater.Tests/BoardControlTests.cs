@@ -1,16 +1,43 @@
+using System.Runtime.InteropServices;
 using Xunit;
 
 namespace FWUpdater.Tests
 {
+    /// <summary>
+    /// BoardControl over FakeBoard/fake_board.c, which stands in for the spooler and the board's
+    /// USB port DLL; each of the two copies counts its own handles.
+    /// </summary>
     public class BoardControlTests
     {
+        [DllImport("winspool.drv", EntryPoint = "fake_attach")]
+        static extern void SpoolerAttach(int value);
+
+        [DllImport("LMPrinterPort.dll", EntryPoint = "fake_attach")]
+        static extern void PortAttach(int value);
+
+        [DllImport("winspool.drv", EntryPoint = "fake_fail_writes")]
+        static extern void SpoolerFailWrites(int value);
+
+        [DllImport("winspool.drv", EntryPoint = "fake_open_handles")]
+        static extern int SpoolerOpenHandles();
+
+        [DllImport("LMPrinterPort.dll", EntryPoint = "fake_open_handles")]
+        static extern int PortOpenHandles();
+
+        static void Attach(int value)
+        {
+            SpoolerAttach(value);
+            PortAttach(value);
+            SpoolerFailWrites(0);
+        }
+
         /// <summary>
-        /// Neither the spooler nor the board's USB port DLL exists here, which is how the wizard
-        /// sees a board that is not attached.
+        /// No board attached: the wizard then reports that the version could not be read.
         /// </summary>
         [Fact]
         public void WithNoBoardTheBoardIsOfflineAndRepliesNothing()
         {
+            Attach(0);
             BoardControl control = new BoardControl("CTRL-BOARD");
             Interface.ICommunicator board = control;
 
@@ -24,6 +51,37 @@ namespace FWUpdater.Tests
 
             board.Disconnect();
             Assert.Equal(Interface.ConnectState.Disconnect, control.GetConnectStatus());
+        }
+
+        [Fact]
+        public void ACommandWhoseWriteFailsReturnsTheFailure()
+        {
+            Attach(1);
+            BoardControl control = new BoardControl("CTRL-BOARD");
+            Assert.Equal(Interface.ConnectState.Connect, control.GetConnectStatus());
+            Assert.Equal(Rcode.Success, control.BoardPrnCommandSend("@PJL INFO BRFIRMWARE"));
+
+            SpoolerFailWrites(1);
+            Assert.Equal(Rcode.WritePrinterErr, control.BoardPrnCommandSend("@PJL INFO BRFIRMWARE"));
+
+            control.Disconnect();
+        }
+
+        [Fact]
+        public void DisconnectAfterAReconnectClosesTheNewHandles()
+        {
+            Attach(1);
+            int spooler = SpoolerOpenHandles(), port = PortOpenHandles();
+            BoardControl control = new BoardControl("CTRL-BOARD");
+            control.Disconnect();
+            Assert.Equal(spooler, SpoolerOpenHandles());
+
+            control.Connect();
+            Assert.Equal(Interface.ConnectState.Connect, control.GetConnectStatus());
+            Assert.Equal(port + 1, PortOpenHandles());
+            control.Disconnect();
+            Assert.Equal(spooler, SpoolerOpenHandles());
+            Assert.Equal(port, PortOpenHandles());
         }
     }
 }
