@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Management;
 using System.Runtime.InteropServices;
 using System.Security.AccessControl;
@@ -28,12 +27,12 @@ namespace FWUpdater
             ConectMachine,
             UpdateInfo,
         }
-        private string printerName = "";  //Updaat対象のデバイス名
+        private string printerName = "";  //Update対象のデバイス名
         private const int Waiting_Time = 10 * 1000;
-        private const int UPDATA_CNT = 120 * 1000;
+        private const int UPDATE_WAIT_TIME = 120 * 1000;
         private const string FDDFilePath = "./Resources/FDD.dat";
         private readonly FirmwareDefinition firmwareDefinition = new FirmwareDefinition();
-        private const string VersionGetDailed = "999";
+        private const string VersionGetFailed = "999";
         private const string VersionRecovery = "0.99";
         private const int Delay = 2000;
 
@@ -79,7 +78,7 @@ namespace FWUpdater
             InitializeComponent();
 
             //シャットダウン要求の確認
-            IsRequestShutdown();
+            CheckRequestShutdown();
         }
 
         /// <summary>
@@ -177,7 +176,7 @@ namespace FWUpdater
                 (Action)(() => { isProcessing = false; }),
                 System.Windows.Threading.DispatcherPriority.ApplicationIdle);
 
-            this.IsRequestShutdown();
+            this.CheckRequestShutdown();
         }
 
         /// <summary>
@@ -351,40 +350,40 @@ namespace FWUpdater
             this.Board = new BoardControl(this.printerName);
 
             // データ受信
-            bool isUpabeted = false;
-            bool isVersionGetDailed = false;
+            bool isUpdatable = false;
+            bool isVersionGetFailed = false;
 
             // A reply of VersionRecovery from the firmware query offers the update straight away
             // without reading the CAN version. Any other readable reply is replaced by the CAN
             // version for the comparison and for display.
             string currentVersion = await this.GetFirmVersion();
-            if (currentVersion == MainWindow.VersionGetDailed) {
-                isVersionGetDailed = true;
+            if (currentVersion == MainWindow.VersionGetFailed) {
+                isVersionGetFailed = true;
             } else if (currentVersion == MainWindow.VersionRecovery) {
-                isUpabeted = true;
+                isUpdatable = true;
             } else {
                 string canVersion = await this.GetCanVersion();
-                if (canVersion == MainWindow.VersionGetDailed) {
-                    isVersionGetDailed = true;
+                if (canVersion == MainWindow.VersionGetFailed) {
+                    isVersionGetFailed = true;
                 } else if (canVersion.CompareTo(this.firmwareDefinition.Version) < 0) {
                     currentVersion = canVersion;
-                    isUpabeted = true;
+                    isUpdatable = true;
                 } else {
                     currentVersion = canVersion;
-                    isUpabeted = false;
+                    isUpdatable = false;
                 }
             }
 
             ChangeProcessStage(Stage.UpdateInfo);
 
             this.UpdateMachine.Text = this.printerName;
-            if (isVersionGetDailed) {
+            if (isVersionGetFailed) {
                 this.ResultMessage.Text = Properties.Resources.SID_UP_FAILED_GET_VERSION;
                 this.ButtonUpdate.Visibility = Visibility.Hidden;
                 this.ButtonRetry3.Visibility = Visibility.Visible;
                 this.ButtonClose.Visibility = Visibility.Hidden;
                 this.ButtonCancel3.Visibility = Visibility.Hidden;
-            } else if (isUpabeted) { // 更新 
+            } else if (isUpdatable) { // 更新 
                 this.ResultMessage.Text = Properties.Resources.SID_UP_UPDATE_FIRMWARE_INFO;
                 this.UpdateMachine.Text += "    " + currentVersion + " -> " + this.firmwareDefinition.Version;
                 this.ButtonUpdate.Visibility = Visibility.Visible;
@@ -412,11 +411,11 @@ namespace FWUpdater
             byte[] buff = File.ReadAllBytes(@".\Resources\" + this.firmwareDefinition.DJFName);
             this.Board.Send(buff);
             this.progressBar.IsIndeterminate = false;
-            this.progressBar.Maximum = UPDATA_CNT;
+            this.progressBar.Maximum = UPDATE_WAIT_TIME;
             this.progressBar.Value = 0;
             // This is a fixed wait, not device progress: 120000 / 2000 gives 60 ticks of 2 s,
             // about two minutes, before the version is read back.
-            while (this.progressBar.Value < UPDATA_CNT)
+            while (this.progressBar.Value < UPDATE_WAIT_TIME)
             {
                 await Task.Delay(MainWindow.Delay);
                 this.progressBar.Value += MainWindow.Delay;
@@ -425,7 +424,7 @@ namespace FWUpdater
             string version = await this.GetCanVersion();
             ChangeProcessStage(Stage.UpdateInfo);
 
-            if (version == VersionGetDailed) {
+            if (version == VersionGetFailed) {
                 this.ResultMessage.Text = Properties.Resources.SID_UP_FAILED_GET_VERSION;
                 this.ButtonUpdate.Visibility = Visibility.Hidden;
                 this.ButtonRetry3.Visibility = Visibility.Visible;
@@ -458,22 +457,22 @@ namespace FWUpdater
             int retryLimit = 3,
                 count = 0;
             string response = "";
-            bool isVar = false;
+            bool isValid = false;
             // A reply is accepted only when it has at least three comma-separated fields and the
             // third, with its leading zeros stripped, parses to 39. Every attempt counts toward the
             // retry limit, and only an accepted reply gives a version.
-            while((response == "" || !isVar) && count < retryLimit)
+            while((response == "" || !isValid) && count < retryLimit)
             {
                 Board.Send("@PJL EXECUTE GETCANBGVER");
-                response = await GetResponce(Board);
+                response = await GetResponse(Board);
                 count++;
                 if(response != "") {
                     try {
-                        string val = response.Split(',').ToList()[2];
+                        string val = response.Split(',')[2];
                         // An all-zero field trims to "" and a non-numeric field fails to parse.
                         // Either case throws, and the catch resets the reply so it counts as not
                         // received.
-                        isVar = int.Parse(val.TrimStart('0')) == 39;
+                        isValid = int.Parse(val.TrimStart('0')) == 39;
                     }
                     catch {
                         response = "";
@@ -481,14 +480,14 @@ namespace FWUpdater
                 }
             }
 
-            if (isVar)
+            if (isValid)
             {
                 ResponseData data = new ResponseData(response);
                 return data.Data;
             }
             else
             {
-                return MainWindow.VersionGetDailed;
+                return MainWindow.VersionGetFailed;
             }
         }
 
@@ -502,11 +501,11 @@ namespace FWUpdater
                 count = 0;
             string response = "";
             // Each attempt can wait up to Waiting_Time, so three empty replies take about 3 × 10 s
-            // before VersionGetDailed is returned.
+            // before VersionGetFailed is returned.
             while (response == "" && count < retryLimit)
             {
                 Board.Send("@PJL INFO BRFIRMWARE");
-                response = await GetResponce(Board);
+                response = await GetResponse(Board);
                 count++;
             }
             response = Regex.Unescape(response).Replace("\"", "");
@@ -517,14 +516,14 @@ namespace FWUpdater
                 // tag throws here.
                 return Regex.Unescape(response).Substring(index + 8, 4);
             }else {
-                return MainWindow.VersionGetDailed;
+                return MainWindow.VersionGetFailed;
             }
         }
 
         /// <summary>
         /// シャットダウン要求確認
         /// </summary>
-        private void IsRequestShutdown()
+        private void CheckRequestShutdown()
         {
             if (this.IsSimulatorRunning())
             {
@@ -542,7 +541,7 @@ namespace FWUpdater
         /// </summary>
         /// <param name="board"></param>
         /// <returns></returns>
-        private async Task<string> GetResponce(Interface.ICommunicator board)
+        private async Task<string> GetResponse(Interface.ICommunicator board)
         {
             string response = "";
             int elapsed = 0;
@@ -565,7 +564,7 @@ namespace FWUpdater
         /// <param name="e"></param>
         protected virtual void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // ProcessWaitig状態の×ボタンは非アクティブ
+            // ProcessWaiting状態の×ボタンは非アクティブ
             if (this.ProcessWaiting.Visibility == Visibility.Visible)
             {
                 // キャンセルを行う、
