@@ -404,8 +404,8 @@ namespace FWUpdater
             {
                 // コマンド変換
                 Byte[] UelTestByte = Encoding.GetEncoding("Shift_JIS").GetBytes(UelTestStr);
-                Byte[] UelBByte = Encoding.GetEncoding("Shift_JIS").GetBytes(UelStr);
-                Byte[] MyByte = Encoding.GetEncoding("Shift_JIS").GetBytes(cmdString);
+                Byte[] UelByte = Encoding.GetEncoding("Shift_JIS").GetBytes(UelStr);
+                Byte[] CmdByte = Encoding.GetEncoding("Shift_JIS").GetBytes(cmdString);
 
 
                 // UEL(@PJLモード, PJL英語モード)
@@ -421,20 +421,20 @@ namespace FWUpdater
 
 
                 // 送信用データの確保
-                pData2 = Marshal.AllocCoTaskMem(MyByte.Length);
-                Marshal.Copy(MyByte, 0, pData2, MyByte.Length);
+                pData2 = Marshal.AllocCoTaskMem(CmdByte.Length);
+                Marshal.Copy(CmdByte, 0, pData2, CmdByte.Length);
                 // Printerへの書き込み
-                if (!NativeMethods.WritePrinter(priHandle, pData2, MyByte.Length, ref lpdwWritten))
+                if (!NativeMethods.WritePrinter(priHandle, pData2, CmdByte.Length, ref lpdwWritten))
                 {
                     callStatus = Rcode.WritePrinterErr;
                 }
                 Marshal.FreeCoTaskMem(pData2);
 
                 // UEL(PJLモード, 開始用管理コマンドの待ち受け)
-                pData3 = Marshal.AllocCoTaskMem(UelBByte.Length);
-                Marshal.Copy(UelBByte, 0, pData3, UelBByte.Length);
+                pData3 = Marshal.AllocCoTaskMem(UelByte.Length);
+                Marshal.Copy(UelByte, 0, pData3, UelByte.Length);
                 // Printerへの書き込み
-                if (!NativeMethods.WritePrinter(priHandle, pData3, UelBByte.Length, ref lpdwWritten))
+                if (!NativeMethods.WritePrinter(priHandle, pData3, UelByte.Length, ref lpdwWritten))
                 {
                     callStatus = Rcode.WritePrinterErr;
                 }
@@ -514,7 +514,6 @@ namespace FWUpdater
         /// <param name="boardPrinterName">プリンタ名</param>
         Rcode OpenBrotherUsbPort(string boardPrinterName)
         {
-            Rcode functionResult = Rcode.Success;
             StringBuilder szUsbDevName = new StringBuilder(boardPrinterName);
 
             // The handle is cleared first, so a missing DLL leaves it at IntPtr.Zero.
@@ -538,7 +537,7 @@ namespace FWUpdater
                 return Rcode.OpenPrinterErr;
             }
 
-            return functionResult;
+            return Rcode.Success;
         }
 
         /// <summary>
