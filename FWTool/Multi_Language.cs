@@ -53,7 +53,7 @@ namespace FWUpdater
                     g_szLCID = "0"+g_szLCID;
 
                 //System code ex:zh-TW: LCID=0x0404
-                string m_strLocaleShort = g_szLCID.Substring(2, 2);
+                string strLocaleShort = g_szLCID.Substring(2, 2);
 
                 StringBuilder sbLog = new StringBuilder(0xff);
 
@@ -67,7 +67,7 @@ namespace FWUpdater
                     m_LanguageFile = szLanguagePath +"\\"+ sbLog +"\\"+ sbLog + ".ini";
                     g_szCountryName = sbLog.ToString();
 
-                } else if (0 != GetPrivateProfileString(_MainSection_, m_strLocaleShort, "", sbLog, 0xff, szIniPath_AsMultiLang))
+                } else if (0 != GetPrivateProfileString(_MainSection_, strLocaleShort, "", sbLog, 0xff, szIniPath_AsMultiLang))
                 {
                     m_LanguageFile = szLanguagePath + "\\" + sbLog + "\\" + sbLog + ".ini";
                     g_szCountryName = sbLog.ToString();

@@ -182,7 +182,7 @@ namespace FWUpdater
             // Confirm restarts the PC only after a result of 0.
             if(Program.u_result == 0)
             {                
-                RebootsComputer();
+                RebootComputer();
                 Thread.Sleep(2000);
                 this.Close();
             }
@@ -196,7 +196,7 @@ namespace FWUpdater
         }
         #endregion
 
-        private void RebootsComputer()
+        private void RebootComputer()
         {
             try
             {
